@@ -165,7 +165,7 @@ public class CameraCtrl : MonoBehaviour
         {
             // Each frame keeps 90 percent of the current position and moves 10 percent toward
             // closeUpTransform, giving a smooth approach while it keeps facing the player.
-            mainCamera.transform.position = Vector3.Lerp(closeUpTransform.position, mainCamera.transform.position, 0.1f);
+            mainCamera.transform.position = Vector3.Lerp(mainCamera.transform.position, closeUpTransform.position, 0.1f);
             mainCamera.transform.LookAt(playerTrans.transform);
         }
     }
