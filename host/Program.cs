@@ -17,7 +17,14 @@ public static class Program
 			if (line.Trim() != "")
 			{
 				Console.WriteLine("> " + line.Trim());
-				Console.WriteLine(GameHost.Execute(line));
+				try
+				{
+					Console.WriteLine(GameHost.Execute(line));
+				}
+				catch (Exception e) when (e is FormatException || e is ArgumentException)
+				{
+					Console.WriteLine("cannot read: " + line.Trim());
+				}
 			}
 		}
 		if (!Application.isQuitting)
