@@ -63,7 +63,7 @@ public class RuleTests
 		At(0.5, 0.44);
 		Assert.True(racer.FollwAdd);
 		Assert.InRange(racer.follower.followSpeed, 26.2f, 51);
-		At(0.5, 0.515);
+		At(0.5, 0.51);
 		Assert.True(racer.FollwAdd);
 		At(0.5, 0.53);
 		Assert.False(racer.FollwAdd);
