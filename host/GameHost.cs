@@ -22,7 +22,7 @@ public static class GameHost
 		PlayerLoop.RunFrame(FrameTime);
 	}
 
-	public static void Wait(float seconds)
+	static void Wait(float seconds)
 	{
 		for (int i = 0; i < Math.Round(seconds / FrameTime); i++)
 		{

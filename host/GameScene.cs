@@ -52,12 +52,7 @@ public static class GameScene
 		mapManager.texture2Ds = new[] { "Blue", "Green", "Sand" }.Select(texture => new Texture2D { name = texture }).ToArray();
 
 		var playerFollower = Make("PlayerFollower").AddComponent<SplineFollower>();
-		var player = Make("Player", playerFollower.transform, 0, -1, 0, "Player");
-		player.layer = 8;
-		var body = player.AddComponent<Rigidbody>();
-		body.isKinematic = true;
-		body.useGravity = false;
-		Box(player, new Vector3(0.8f, 0.8f, 0.8f), false);
+		var player = Character("Player", playerFollower, "Player");
 		var playerController = player.AddComponent<PlayerController>();
 		playerController.rotationCenter = playerFollower.transform;
 		playerController.maxAngle = 80;
@@ -87,12 +82,7 @@ public static class GameScene
 		for (int i = 0; i < 4; i++)
 		{
 			var follower = Make("Racer" + i, aiManager.transform).AddComponent<SplineFollower>();
-			var racer = Make("AI", follower.transform, 0, -1, 0);
-			racer.layer = 8;
-			var racerBody = racer.AddComponent<Rigidbody>();
-			racerBody.isKinematic = true;
-			racerBody.useGravity = false;
-			Box(racer, new Vector3(0.8f, 0.8f, 0.8f), false);
+			var racer = Character("AI", follower, "Untagged");
 			var ai = racer.AddComponent<AIController>();
 			ai.follower = follower;
 			ai.AiParent = follower.transform;
@@ -209,6 +199,20 @@ public static class GameScene
 		box.size = size;
 		box.isTrigger = isTrigger;
 		box.center = center;
+	}
+
+	/// <summary>
+	/// A racer on the "Character" layer, one unit below its follower: a kinematic body and a solid box.
+	/// </summary>
+	static GameObject Character(string name, SplineFollower follower, string tag)
+	{
+		var character = Make(name, follower.transform, 0, -1, 0, tag);
+		character.layer = 8;
+		var body = character.AddComponent<Rigidbody>();
+		body.isKinematic = true;
+		body.useGravity = false;
+		Box(character, new Vector3(0.8f, 0.8f, 0.8f), false);
+		return character;
 	}
 
 	/// <summary>

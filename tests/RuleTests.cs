@@ -47,6 +47,13 @@ public class RuleTests
 	}
 
 	[Fact]
+	public void Sound_OffInTheSaveMutesTheGame()
+	{
+		Scene.Load(() => PlayerPrefs.SetString("SaveData", "{\"mGameProgressSaveData\":{\"Sound\":false}}"));
+		Assert.DoesNotContain("sound: start", Scene.Log(() => Scene.Run("click Play", "wait 3")));
+	}
+
+	[Fact]
 	public void CatchUp_OnWhenThePlayerIsMoreThan5PercentAhead_OffOnlyOnce2PercentBehind_FasterForABetterRank()
 	{
 		var game = Scene.Load();

@@ -73,8 +73,6 @@ namespace UnityEngine
 
 		public T AddComponent<T>() where T : Component, new() => (T)Engine.Attach(this, new T());
 
-		public bool CompareTag(string tag) => this.tag == tag;
-
 		public static GameObject FindWithTag(string tag) => Engine.objects.FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
 	}
 
@@ -189,7 +187,7 @@ namespace UnityEngine
 	public class Transform : Component
 	{
 		public Vector3 localPosition;
-		public Quaternion localRotation = Quaternion.identity;
+		internal Quaternion localRotation = Quaternion.identity;
 		public Vector3 localScale = Vector3.one;
 		Transform parentTransform;
 		internal readonly List<Transform> children = new List<Transform>();
