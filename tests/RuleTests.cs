@@ -80,15 +80,15 @@ public class RuleTests
 	}
 
 	[Fact]
-	public void Stone_SlowsTo8AndBreaks_ButNotDuringAPickupBoost()
+	public void Stone_SlowsPlayerOrRacerTo8AndBreaks_ButNotDuringAPickupBoost()
 	{
 		Scene.Load();
 		Scene.Run("click Play", "wait 3.2");
 		var player = Scene.Player;
-		GameObject Drop(GameObject prefab)
+		GameObject Drop(GameObject prefab, Transform at = null)
 		{
 			var prop = Object.Instantiate(prefab);
-			prop.transform.position = player.transform.position + Vector3.up;
+			prop.transform.position = (at ?? player.transform).position + Vector3.up;
 			Frame();
 			return prop;
 		}
@@ -96,6 +96,9 @@ public class RuleTests
 		Assert.Equal(8, player.parentFollower.followSpeed);
 		Assert.Equal("broken", stone.GetComponent<Animator>().stateName);
 		Assert.All(stone.transform.GetComponents<Collider>(), c => Assert.False(c.enabled));
+		var racer = AIManager.Instance.aIControllers[3];
+		Drop(Creat._instance.StonePropPrefab[0], racer.transform);
+		Assert.Equal(8, racer.follower.followSpeed);
 		Drop(Creat._instance.SpeedAddProp[0]);
 		Assert.Equal(20, player.parentFollower.followSpeed);
 		Drop(Creat._instance.StonePropPrefab[0]);
