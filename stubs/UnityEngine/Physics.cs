@@ -122,14 +122,16 @@ namespace UnityEngine
 				body.transform.position += body.velocity * dt;
 			}
 			var colliders = Colliders().ToArray();
+			var bodies = colliders.Select(c => c.attachedRigidbody).ToArray();
+			var bounds = colliders.Select(c => c.Bounds).ToArray();
 			var now = new HashSet<(Collider, Collider)>();
 			for (int i = 0; i < colliders.Length; i++)
 			{
 				for (int j = i + 1; j < colliders.Length; j++)
 				{
 					Collider a = colliders[i], b = colliders[j];
-					Rigidbody bodyA = a.attachedRigidbody, bodyB = b.attachedRigidbody;
-					if (bodyA == bodyB || ignored[a.gameObject.layer, b.gameObject.layer] || !Overlap(a.Bounds, b.Bounds))
+					Rigidbody bodyA = bodies[i], bodyB = bodies[j];
+					if (bodyA == bodyB || ignored[a.gameObject.layer, b.gameObject.layer] || !Overlap(bounds[i], bounds[j]))
 					{
 						continue;
 					}
