@@ -118,7 +118,7 @@ public static class GameHost
 	/// <summary>The components of that kind on the object and under it that are active.</summary>
 	static IEnumerable<T> Below<T>(GameObject gameObject)
 	{
-		if (gameObject == null || !gameObject.activeSelf)
+		if (!gameObject.activeSelf)
 		{
 			return Enumerable.Empty<T>();
 		}

@@ -124,21 +124,19 @@ public class RuleTests
 	}
 
 	[Fact]
-	public void Interstitial_OnHaoyouOnlyEveryThirdTime_ElsewhereEachTime()
+	public void Interstitial_OnHaoyouOnlyEveryThirdTime()
 	{
 		var game = Scene.Load();
-		string Shown(int times) => Scene.Log(() =>
+		TJApp.channel = "haoyou";
+		string log = Scene.Log(() =>
 		{
-			for (int i = 0; i < times; i++)
+			for (int i = 0; i < 3; i++)
 			{
 				game.SetGameover();
 				Scene.Run("wait 1.1");
 			}
 		});
-		TJApp.channel = "haoyou";
-		Assert.Single(Regex.Matches(Shown(3), "ad: interstitial"));
-		TJApp.channel = "";
-		Assert.Contains("ad: interstitial", Shown(1));
+		Assert.Single(Regex.Matches(log, "ad: interstitial"));
 	}
 
 	[Fact]

@@ -182,7 +182,7 @@ namespace UnityEngine
 		public WaitForSecondsRealtime(float seconds) => this.seconds = seconds;
 	}
 
-	public enum Space { World, Self }
+	public enum Space { Self }
 
 	public class Transform : Component
 	{
@@ -244,9 +244,10 @@ namespace UnityEngine
 		/// <summary>A direct child by name.</summary>
 		public Transform Find(string childName) => children.FirstOrDefault(c => c.name == childName);
 
+		/// <summary>Moves along the transform's own axes.</summary>
 		public void Translate(Vector3 translation, Space relativeTo)
 		{
-			position += relativeTo == Space.Self ? rotation * translation : translation;
+			position += rotation * translation;
 		}
 
 		public void LookAt(Transform target) => rotation = Quaternion.LookRotation(target.position - position);
