@@ -148,7 +148,7 @@ public class AIController: MonoBehaviour
 
 	private void Update()
 	{
-		if (Input.GetKey(KeyCode.A))
+		if (Input.GetKeyDown(KeyCode.A))
 			KnockFly(true);
 
 		if (isFinish)
@@ -165,7 +165,7 @@ public class AIController: MonoBehaviour
 			else if (GameController.Instance.followers[0].result.percent - follower.result.percent < -0.02)
 				FollwAdd = false;
 
-			if (!IsFly && GameController.Instance.followers[0].result.percent > follower.result.percent)
+			if (!IsFly && !beForwardOrBackKnock && GameController.Instance.followers[0].result.percent > follower.result.percent)
 			{
 				//使AI速度大于玩家
 				follower.followSpeed = 15.6f;
@@ -212,7 +212,6 @@ public class AIController: MonoBehaviour
 		else
 		{
 			follower.followSpeed = speed;
-			follower.followSpeed = 10;
 		}
 
 		transform.localPosition = initialLocalPosition;
@@ -307,8 +306,9 @@ public class AIController: MonoBehaviour
 				KnockFly(true);
 
 			}
-
-			var theOtherFolloer = other.transform.parent.GetComponent<Dreamteck.Splines.SplineFollower>();
+			else
+			{
+				var theOtherFolloer = other.transform.parent.GetComponent<Dreamteck.Splines.SplineFollower>();
 				// The side the other follower is swerving to decides which way this runner is
 				// thrown; with no tilt the other runner is knocked instead.
 				if (theOtherFolloer.motion.rotationOffset.z < 0)
@@ -317,6 +317,7 @@ public class AIController: MonoBehaviour
 					KnockFly(false);
 				else
 					other.transform.GetComponent<PlayerController>().Knock(true,this);
+			}
 				TGAnalyzeEventHelp.AnalyzeEvent("bump");
 		}
 
@@ -342,7 +343,7 @@ public class AIController: MonoBehaviour
 		follower.followSpeed = 20;
 		beForwardOrBackKnock = true;
 		yield return new WaitForSeconds(2);
-		beForwardOrBackKnock = false;
+		beForwardOrBackKnock = IsFly;
 		IsSpeedAddState = false;
 	}
 
@@ -355,7 +356,7 @@ public class AIController: MonoBehaviour
 		follower.followSpeed = 8;
 		beForwardOrBackKnock = true;
 		yield return new WaitForSeconds(2);
-		beForwardOrBackKnock = false;
+		beForwardOrBackKnock = IsFly || IsSpeedAddState;
 	}
 	private void OnTriggerEnter(Collider other)
 	{

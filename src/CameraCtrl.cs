@@ -164,8 +164,9 @@ public class CameraCtrl : MonoBehaviour
         else if (cameraState == CameraState.closeUp || cameraState == CameraState.swim)
         {
             // Each frame keeps 90 percent of the current position and moves 10 percent toward
-            // closeUpTransform, giving a smooth approach while it keeps facing the player.
-            mainCamera.transform.position = Vector3.Lerp(mainCamera.transform.position, closeUpTransform.position, 0.1f);
+            // closeUpTransform, or swimPoolTransform once swimming, giving a smooth approach while
+            // it keeps facing the player.
+            mainCamera.transform.position = Vector3.Lerp(mainCamera.transform.position, (cameraState == CameraState.swim ? swimPoolTransform : closeUpTransform).position, 0.1f);
             mainCamera.transform.LookAt(playerTrans.transform);
         }
     }

@@ -566,7 +566,7 @@ public class PlayerController : MonoBehaviour
             beForwardOrBackKnock = true;
 
             yield return new WaitForSeconds(2f);
-            beForwardOrBackKnock = false;
+            beForwardOrBackKnock = IsSpeedAddState;
         }
     }
     public void Knock(bool Add, AIController ai)
@@ -612,7 +612,7 @@ public class PlayerController : MonoBehaviour
         CurrentAI.follower.followSpeed = playerSpeed;
         
         yield return new WaitForSeconds(2f);
-        beForwardOrBackKnock = false;
+        beForwardOrBackKnock = IsSpeedAddState;
     }
 
     void OnTriggerStay(Collider other)

@@ -49,7 +49,7 @@ public class Shop : MonoBehaviour
          //实例化新的商品条
          ShopItemGameobjects[index]=Instantiate(ShopItemPrefab);
          //将商品条可以放到Content下面,让所有物体可以由Content控制。
-         ShopItemGameobjects[index].transform.SetParent(Content.transform);
+         ShopItemGameobjects[index].transform.SetParent(Content.transform, false);
          //将新生成物体重命名
          ShopItemGameobjects[index].name=index.ToString();
 

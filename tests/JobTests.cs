@@ -118,14 +118,19 @@ public class JobTests
 			Assert.Contains(ai.transform.GetChild(1).GetComponent<SkinnedMeshRenderer>().material.name, ais.materials.Select(m => m.name));
 			Assert.InRange(ai.initialSpeed, 13.1f, 17);
 		}
-		Scene.Run("click Play", "wait 8");
-		Assert.Contains(ais.aIControllers, ai => ai.follower.motion.rotationOffset.z != 0);
+		Scene.Run("click Play", "wait 3");
+		Assert.True(Scene.Until(() => ais.aIControllers.Any(ai => ai.follower.motion.rotationOffset.z != 0), 10));
 		var first = ais.aIControllers[0];
 		first.SetPercent(0.94);
 		Assert.True(Scene.Until(() => first.animator.stateName == "swim", 5));
 		Assert.InRange(first.transform.position.y, -20, 1.4f);
-		Scene.Run("key A");
+		Input.SetKey(KeyCode.A, true);
+		Scene.Run("wait 0.2");
+		Input.SetKey(KeyCode.A, false);
 		Assert.All(ais.aIControllers, ai => Assert.True(ai.IsFly && ai.transform.parent == null));
+		float y = ais.aIControllers[1].transform.position.y;
+		Scene.Run("wait 1");
+		Assert.Equal(y + 3, ais.aIControllers[1].transform.position.y, 1);
 	}
 
 	[Fact]
@@ -143,6 +148,7 @@ public class JobTests
 			Assert.True(Scene.Until(() => game.LEVELCOMPLETE.alpha == 1, 10));
 			Scene.Run("wait 1.1");
 		});
+		Scene.Near(CameraCtrl.Instance.swimPoolTransform.position, Camera.main.transform.position);
 		Assert.Equal(1, Time.timeScale);
 		Assert.Equal("swim", player.animator2.stateName);
 		int place = game.NPCAndPlayerRankList.FindIndex(p => p.PlayerName == "我") + 1;

@@ -74,7 +74,7 @@ public class RuleTests
 		Assert.True(racer.FollwAdd);
 		At(0.5, 0.53);
 		Assert.False(racer.FollwAdd);
-		Assert.Equal(10, racer.follower.followSpeed);
+		Assert.InRange(racer.follower.followSpeed, 13.1f, 17);
 		At(0.5, 0.47);
 		Assert.False(racer.FollwAdd);
 	}
@@ -97,8 +97,14 @@ public class RuleTests
 		Assert.Equal("broken", stone.GetComponent<Animator>().stateName);
 		Assert.All(stone.transform.GetComponents<Collider>(), c => Assert.False(c.enabled));
 		var racer = AIManager.Instance.aIControllers[3];
+		player.parentFollower.SetPercent(0.5);
 		Drop(Creat._instance.StonePropPrefab[0], racer.transform);
+		Scene.Run("wait 1");
 		Assert.Equal(8, racer.follower.followSpeed);
+		Scene.Run("key A");
+		float y = racer.transform.position.y;
+		Scene.Run("wait 1.5");
+		Assert.Equal(y + 4.5f, racer.transform.position.y, 1);
 		Drop(Creat._instance.SpeedAddProp[0]);
 		Assert.Equal(20, player.parentFollower.followSpeed);
 		Drop(Creat._instance.StonePropPrefab[0]);
@@ -176,17 +182,19 @@ public class RuleTests
 	}
 
 	[Fact]
-	public void Camera_AfterCloseUpToPool_EasesATenthOfTheWayTowardTheCloseUpEachFrame()
+	public void Camera_CloseUpAndPool_EaseATenthOfTheWayTowardTheirOwnPointEachFrame()
 	{
 		Scene.Load();
 		var ctrl = CameraCtrl.Instance;
 		var camera = Camera.main.transform;
 		ctrl.RunToCloseUp();
-		ctrl.CloseUpToPool();
-		Assert.Equal(ctrl.swimPoolTransform.position, camera.position);
+		camera.position = ctrl.swimPoolTransform.position;
 		Frame();
 		Scene.Near(Vector3.Lerp(ctrl.swimPoolTransform.position, ctrl.closeUpTransform.position, 0.1f), camera.position);
+		ctrl.CloseUpToPool();
+		camera.position = ctrl.closeUpTransform.position;
 		Frame();
-		Scene.Near(Vector3.Lerp(ctrl.swimPoolTransform.position, ctrl.closeUpTransform.position, 0.19f), camera.position);
+		Frame();
+		Scene.Near(Vector3.Lerp(ctrl.closeUpTransform.position, ctrl.swimPoolTransform.position, 0.19f), camera.position);
 	}
 }

@@ -195,7 +195,10 @@ namespace UnityEngine
 		/// <summary>Setting it keeps the world position, rotation and scale.</summary>
 		public Transform parent { get => parentTransform; set => SetParent(value); }
 
-		public void SetParent(Transform newParent)
+		public void SetParent(Transform newParent) => SetParent(newParent, true);
+
+		/// <summary>With worldPositionStays false the local position, rotation and scale are kept instead.</summary>
+		public void SetParent(Transform newParent, bool worldPositionStays)
 		{
 			if (newParent == parentTransform)
 			{
@@ -204,9 +207,12 @@ namespace UnityEngine
 			Vector3 worldPosition = position, worldScale = lossyScale;
 			Quaternion worldRotation = rotation;
 			Attach(newParent);
-			position = worldPosition;
-			rotation = worldRotation;
-			localScale = newParent == null ? worldScale : Vector3.Divide(worldScale, newParent.lossyScale);
+			if (worldPositionStays)
+			{
+				position = worldPosition;
+				rotation = worldRotation;
+				localScale = newParent == null ? worldScale : Vector3.Divide(worldScale, newParent.lossyScale);
+			}
 			Engine.AwakeAll();
 		}
 
