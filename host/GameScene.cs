@@ -88,9 +88,6 @@ public static class GameScene
 			ai.AiParent = follower.transform;
 			ai.maxAngle = 45;
 			ai.angleSmooth = 2;
-			ai.smooth = 0.05f;
-			ai.boostSpeed = 20;
-			ai.explodeSpeed = 25;
 			// Children in the order that AIManager reads them: the body's renderer is the second.
 			ai.nameText = Make("Name", racer.transform, 0, 1.5f, 0).AddComponent<TextMesh>();
 			Make("Body", racer.transform).AddComponent<SkinnedMeshRenderer>();
