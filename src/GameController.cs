@@ -47,7 +47,7 @@ public class GameController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Fixed revive limit; the per-round count is ReveiveCount, which SetMenu resets to 1.
+	/// Fixed revive limit; the per-round count is ReveiveCount, which SetMenu resets to it.
 	/// </summary>
 	public const int SUMREVIVECOUNT = 1;
 
@@ -111,12 +111,10 @@ public class GameController : MonoBehaviour
 	[Header("复活的进度")]
 	public double Progress;
 
-	public int ReveiveCount = 1;
+	public int ReveiveCount = SUMREVIVECOUNT;
 
 	[Header("复活倒计时")]
 	public int TimeCount;
-
-	private static int InsetCoount;
 
 	private bool isFinish;
 
@@ -152,12 +150,10 @@ public class GameController : MonoBehaviour
 	{
 		SoundManger.Instance.SetUp();
 		// Built before SetMenu, which hides these groups. The order matches the GameState values.
-		canvases = new CanvasGroup[5] { MENU, GAME, LEVELCOMPLETE, GAMEOVER, GAMEREVIVE };
+		canvases = new CanvasGroup[] { MENU, GAME, LEVELCOMPLETE, GAMEOVER, GAMEREVIVE };
 		SetMenu();
 		StartCoroutine(IEnumerator_ShowUpAutoRefreshBanner());
-		Manager[] componentsWithInit = TJDK.GetComponentsWithInit<Manager>();
-		Manager[] array = componentsWithInit;
-		foreach (Manager manager in array)
+		foreach (Manager manager in TJDK.GetComponentsWithInit<Manager>())
 		{
 			manager.threshold = 5f;
 		}
@@ -234,9 +230,7 @@ public class GameController : MonoBehaviour
 				PlayerTransform = followers[i].character
 			});
 		}
-		PlayerInfo[] array = NPCAndPlayerRankList.OrderByDescending((PlayerInfo p) => p.PlayerPercent).ToArray();
-		NPCAndPlayerRankList.Clear();
-		NPCAndPlayerRankList = array.ToList();
+		NPCAndPlayerRankList = NPCAndPlayerRankList.OrderByDescending(p => p.PlayerPercent).ToList();
 	}
 
 	/// <summary>
@@ -272,7 +266,7 @@ public class GameController : MonoBehaviour
 		MapManager.Instance.FreshMapMaterial();
 		istart = false;
 		isFinish = false;
-		ReveiveCount = 1;
+		ReveiveCount = SUMREVIVECOUNT;
 		CameraCtrl.Instance.InitMenu();
 		MyUtils.HideAllCGs(canvases);
 		MyUtils.EnableCG(MENU);
@@ -304,7 +298,7 @@ public class GameController : MonoBehaviour
 	/// </summary>
 	private IEnumerator TimerCoroutine()
 	{
-		timerText.transform.parent.gameObject.SetActive(value: true);
+		timerText.transform.parent.gameObject.SetActive(true);
 		int timer = 3;
 		timerText.text = timer.ToString();
 		yield return new WaitForSeconds(0.75f);
@@ -320,7 +314,7 @@ public class GameController : MonoBehaviour
 		timerText.text = "开始";
 		SoundManger.Instance.PlaySound("start");
 		yield return new WaitForSeconds(0.5f);
-		timerText.transform.parent.gameObject.SetActive(value: false);
+		timerText.transform.parent.gameObject.SetActive(false);
 		CameraCtrl.Instance.StartRun();
 		playerController.Go();
 		playerController.IsStart = true;
@@ -398,8 +392,7 @@ public class GameController : MonoBehaviour
 		gameState = GameState.GAMEOVER;
 		SoundManger.Instance.PlaySound("fail");
 		// percent runs from 0 to 1 and the cast truncates, so 0.837 reports 83.
-		int num = (int)(followers[0].result.percent * 100.0);
-		UIGameOver.Instance.SetCompleteText(num);
+		UIGameOver.Instance.SetCompleteText((int)(followers[0].result.percent * 100.0));
 		StartCoroutine(DelayShowNormal());
 		TGAnalyzeEventHelp.AnalyzeLevelFail("level" + MapManager.Instance.curLevel);
 		TGAnalyzeEventHelp.AnalyzeEvent("GameoFail");

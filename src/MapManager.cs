@@ -54,10 +54,10 @@ public class MapManager : MonoBehaviour
 		{
 			// Destroy is deferred to the end of the frame, so the old map still exists briefly
 			// beside the new one.
-			Object.Destroy(curMap);
+			Destroy(curMap);
 			curMap = null;
 		}
-		curMap = Object.Instantiate(maps[index], base.transform);
+		curMap = Instantiate(maps[index], transform);
 		// Every follower and projector must switch to the new spline, or it keeps the destroyed
 		// one.
 		RunFollowTrans.computer = GetCurSplineComputer();

@@ -655,7 +655,7 @@ public class PlayerController : MonoBehaviour
             }
             else
             {
-                GameController.Instance.ReveiveCount = 1;
+                GameController.Instance.ReveiveCount = GameController.SUMREVIVECOUNT;
                 controlMode = CONTROLMODE.NONE;
                 rig.velocity = Vector3.zero;
                 gameController.SetGameover();
