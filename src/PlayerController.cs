@@ -141,8 +141,6 @@ public class PlayerController : MonoBehaviour
 
         bubbleParticles.Play();
 
-        bubbleParticles.Play();
-
         parentFollower.followSpeed = roadSpeed;
 
         animator2.Play("wait");
@@ -272,7 +270,7 @@ public class PlayerController : MonoBehaviour
         }
     }
 
-    private void RecordFlyPositon()
+    private void RecordFlyPosition()
     {
         // Takeoff progress is taken from followers[0]; ReviveAttachToRoad puts the player back
         // there.
@@ -286,7 +284,7 @@ public class PlayerController : MonoBehaviour
         planer.localScale = Vector3.zero;
         planer.DOScale(Vector3.one * 0.4f, 0.5f).SetEase(Ease.OutBack).SetDelay(.2f);
         CameraCtrl.Instance.RunToFly();
-        RecordFlyPositon();
+        RecordFlyPosition();
 
         CameraCtrl.Instance.RunToFly();
         bubbleParticles.Stop();
@@ -545,13 +543,11 @@ public class PlayerController : MonoBehaviour
     {
         IsSpeedAddState = true;
         SpeedAdd.Play();
-        SpeedAdd.Play();
         parentFollower.followSpeed = 20;
         // The flag keeps Update from replacing the boost speed of 20 until the 2 s are over.
         beForwardOrBackKnock = true;
 
         yield return new WaitForSeconds(2f);
-        SpeedAdd.Stop();
         SpeedAdd.Stop();
         beForwardOrBackKnock = false;
         IsSpeedAddState = false;
@@ -589,7 +585,6 @@ public class PlayerController : MonoBehaviour
     IEnumerator KnockSpeedCut(AIController CurrentAI)
     {
         beForwardOrBackKnock = true;
-        float size = parentFollower.followSpeed;
 
         CurrentAI.beForwardOrBackKnock = true;
         CurrentAI.follower.followSpeed = 25;
@@ -606,8 +601,7 @@ public class PlayerController : MonoBehaviour
     IEnumerator KnockSpeedAdd(AIController CurrentAI)
     {
         beForwardOrBackKnock = true;
-        float playerSpeed = 0;
-        playerSpeed = parentFollower.followSpeed;
+        float playerSpeed = parentFollower.followSpeed;
         parentFollower.followSpeed = CurrentAI.follower.followSpeed;
         CurrentAI.follower.followSpeed = playerSpeed;
         
