@@ -55,8 +55,8 @@ public class AIController: MonoBehaviour
 			Destroy(skinParent.GetChild(0).gameObject);
 		}
 
-		var tmp = Instantiate(skin, skinParent);
-		animator = tmp.GetComponent<Animator>();
+		var newSkin = Instantiate(skin, skinParent);
+		animator = newSkin.GetComponent<Animator>();
 		crown = animator.transform.GetChild(0).Find("Character_Pelvis").gameObject;
 		animator.Play("wait");
 		crown.SetActive(false);
@@ -110,26 +110,26 @@ public class AIController: MonoBehaviour
 		transform.parent = null;
 		rig.isKinematic = false;
 		rig.useGravity = false;
-		float tmp = 0.1f;
+		float step = 0.1f;
 		for (int i = 0; i < 200; i++)
 		{
 			if (isleft)
 			{
-				transform.Translate(Vector3.up * tmp, Space.Self);
-				transform.Translate(Vector3.left * tmp, Space.Self);
-				transform.Translate(Vector3.forward * tmp, Space.Self);
+				transform.Translate(Vector3.up * step, Space.Self);
+				transform.Translate(Vector3.left * step, Space.Self);
+				transform.Translate(Vector3.forward * step, Space.Self);
 			}
 			else
 			{
-				transform.Translate(Vector3.up * tmp, Space.Self);
-				transform.Translate(Vector3.right * tmp, Space.Self);
-				transform.Translate(Vector3.forward * tmp, Space.Self);
+				transform.Translate(Vector3.up * step, Space.Self);
+				transform.Translate(Vector3.right * step, Space.Self);
+				transform.Translate(Vector3.forward * step, Space.Self);
 			}
 
-			var Euler = Vector3.zero;
+			var euler = Vector3.zero;
 			// Keeps only the yaw so the runner does not tumble while it flies.
-			Euler.y = transform.localEulerAngles.y;
-			transform.localEulerAngles = Euler;
+			euler.y = transform.localEulerAngles.y;
+			transform.localEulerAngles = euler;
 			yield return null;
 		}
 
@@ -308,12 +308,12 @@ public class AIController: MonoBehaviour
 			}
 			else
 			{
-				var theOtherFolloer = other.transform.parent.GetComponent<Dreamteck.Splines.SplineFollower>();
+				var theOtherFollower = other.transform.parent.GetComponent<SplineFollower>();
 				// The side the other follower is swerving to decides which way this runner is
 				// thrown; with no tilt the other runner is knocked instead.
-				if (theOtherFolloer.motion.rotationOffset.z < 0)
+				if (theOtherFollower.motion.rotationOffset.z < 0)
 					KnockFly(true);
-				else if (theOtherFolloer.motion.rotationOffset.z > 0)
+				else if (theOtherFollower.motion.rotationOffset.z > 0)
 					KnockFly(false);
 				else
 					other.transform.GetComponent<PlayerController>().Knock(true,this);

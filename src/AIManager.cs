@@ -41,7 +41,7 @@ public class AIManager : MonoBehaviour
 
 	public void InitializeAIs()
 	{
-		var Names = NameCreater.GetName(transform.childCount);
+		var names = NameCreater.GetName(transform.childCount);
 		aIControllers.Clear();
         NpcNameList.Clear();
 		for (int i = 0; i < transform.childCount; i++)
@@ -54,8 +54,8 @@ public class AIManager : MonoBehaviour
 			child.transform.GetChild(0).GetChild(1).GetComponent<SkinnedMeshRenderer>().material =
 				materials[Random.Range(0, materials.Length)];
 			var script = child.transform.GetChild(0).GetComponent<AIController>();
-			aIControllers.Add(child.transform.GetChild(0).GetComponent<AIController>());
-			script.nameText.text      = Names[i];
+			aIControllers.Add(script);
+			script.nameText.text      = names[i];
 			script.nameText.fontSize  = 20;
 			script.nameText.color     = aiNamesColors[Random.Range(0, aiNamesColors.Length)];
 			// Each runner gets a random base speed between 13.1 and 17 so the field spreads out.

@@ -34,15 +34,15 @@ public class Shop : MonoBehaviour
    [Header("所有元素的父物体")] 
    public GameObject Content;
    
-   private int shopItemLenth;
+   private int shopItemLength;
    private void Start()
    {
       //当前商店所有数据
-      shopItemLenth=GameConfigData.Instance.ShopItemInfoData.Length;
+      shopItemLength=GameConfigData.Instance.ShopItemInfoData.Length;
       //实例化商店数据
-      ShopItemGameobjects=new GameObject[shopItemLenth];
+      ShopItemGameobjects=new GameObject[shopItemLength];
       //根据数据量,生成一列按钮,按照数量多少进行生成
-      for (int i = 0; i < shopItemLenth; i++)
+      for (int i = 0; i < shopItemLength; i++)
       {
          //将传递指针问题转为局部变量,否则就会改值
          int index = i;
@@ -86,7 +86,7 @@ public class Shop : MonoBehaviour
    private void BtnOwnedClick(int index)
    {
       //更改目前商品点击事件,之前所有商品
-      for (int i = 0; i < shopItemLenth; i++)
+      for (int i = 0; i < shopItemLength; i++)
       {
          //如果之前游戏商店的数据是已选择,那么将之前的改为已拥有,
          if (GameDataManage.Instance.mSavaData.mGameShopSavaData[i].ShopItemType == ShopType.Selected)
@@ -115,7 +115,7 @@ public class Shop : MonoBehaviour
    {
       Debug.Log("进行解锁:"+index);
       //更改目前商品点击事件,之前所有商品
-      for (int i = 0; i < shopItemLenth; i++)
+      for (int i = 0; i < shopItemLength; i++)
       {
          //如果之前游戏商店的数据是已选择,那么将之前的改为已拥有,
          if (GameDataManage.Instance.mSavaData.mGameShopSavaData[i].ShopItemType == ShopType.Selected)
