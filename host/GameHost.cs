@@ -80,7 +80,7 @@ public static class GameHost
 	{
 		var game = GameController.Instance;
 		var screen = new StringBuilder();
-		foreach (var canvas in new[] { game.MENU, game.GAME, game.LEVELCOMPLETE, game.GAMEOVER, game.GAMEREVIVE }.Where(c => c.alpha > 0))
+		foreach (var canvas in Canvases().Where(c => c.alpha > 0))
 		{
 			screen.AppendLine("== " + canvas.name + " ==");
 			foreach (var text in Below<Text>(canvas.gameObject).Where(t => t.text != ""))
@@ -106,11 +106,17 @@ public static class GameHost
 		return parent.GetComponent<ShopItemUpdataState>() != null ? parent.name + "/" + button.name : button.name;
 	}
 
+	/// <summary>The five canvases, in the order of GameController's states.</summary>
+	static CanvasGroup[] Canvases()
+	{
+		var game = GameController.Instance;
+		return new[] { game.MENU, game.GAME, game.LEVELCOMPLETE, game.GAMEOVER, game.GAMEREVIVE };
+	}
+
 	/// <summary>The buttons that can be pressed: active, on a canvas that takes input.</summary>
 	static IEnumerable<Button> AllButtons()
 	{
-		var game = GameController.Instance;
-		return new[] { game.MENU, game.GAME, game.LEVELCOMPLETE, game.GAMEOVER, game.GAMEREVIVE }
+		return Canvases()
 			.Where(c => c.interactable && c.blocksRaycasts)
 			.SelectMany(c => Below<Button>(c.gameObject));
 	}
